@@ -70,8 +70,8 @@ namespace GZTOOLS
             {
                 using (var CompressedStream = new MemoryStream())
                 {
-                    using (var DecompressStream = new GZipStream(CompressedStream, CompressionMode.Compress, true))
-                        DecompressStream.Write(Data, 0, Data.Length);
+                    using (var CompressStream = new GZipStream(CompressedStream, CompressionMode.Compress, true))
+                        CompressStream.Write(Data, 0, Data.Length);
                     CopyStreamToByteArray(CompressedStream, ref CompressedData);
                 }
                 return null;
